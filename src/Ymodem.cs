@@ -814,7 +814,7 @@ namespace EtherLoRa_Updating_FW
                 data[k] = 0;
             }
             Crc16Ccitt serialCrc = new Crc16Ccitt(InitialCrcValue.Zeros);
-            CRC = serialCrc.ComputeChecksumBytes(data);
+            CRC = serialCrc.ComputeChecksumBytes(data, dataSize);
             sendYmodemPacket_I2C(SOH,
                             packetNumber,
                             invertedPacketNumber,
@@ -1001,18 +1001,16 @@ namespace EtherLoRa_Updating_FW
                 }
                 bytes1[index1++] = 0;
 
-                // The 64-byte arrays are decoded whole, so the NUL terminator and any trailing
-                // zeros stay in fileName and in the size text.
-                fileName = System.Text.Encoding.UTF8.GetString(bytes);
+                // The 64-byte arrays are decoded whole; the name's trailing NULs are trimmed, and
+                // the size text's are passed over by the number parser.
+                fileName = System.Text.Encoding.UTF8.GetString(bytes).TrimEnd('\0');
                 size = Convert.ToInt32(System.Text.Encoding.UTF8.GetString(bytes1));
 
                 //CHECK CRC
                 Crc16Ccitt crc = new Crc16Ccitt(InitialCrcValue.Zeros);
                 CRC = crc.ComputeChecksumBytes(data1);
                 receiveYmodemPacket_I2C(out receiveCRC, 2);
-                // Both halves of this test are the same, so only receiveCRC[0] is checked, against
-                // CRC[1].
-                if (receiveCRC[0] != CRC[1] || receiveCRC[0] != CRC[1])
+                if (receiveCRC[0] != CRC[0] || receiveCRC[1] != CRC[1])
                 {
                     Console.WriteLine("CRC Error.");
                     return false;
@@ -1025,9 +1023,10 @@ namespace EtherLoRa_Updating_FW
                 StringBuilder hex = new StringBuilder();
                 String tempS = "";
                 int ii = 1;
-                // Whole 1024-byte blocks are received until size drops to zero or below, so the
-                // output is rounded up to a multiple of 1024; a size of 1500 yields 2048 bytes.
-                while (size > 0)
+                // Whole 1024-byte blocks are received until the size is covered; the file gets only
+                // the first size bytes of them.
+                int remaining = size;
+                while (remaining > 0)
                 {
                     receiveYmodemPacket_I2C(out data, 1024 + 3);
 
@@ -1042,13 +1041,13 @@ namespace EtherLoRa_Updating_FW
                     // the end, which takes twice the file size in characters.
                     tempS = ByteArrayToString(data1);
                     hex.Append(tempS);
-                    size = size - 1024;
+                    remaining = remaining - 1024;
 
                     //check Crc
                     crc = new Crc16Ccitt(InitialCrcValue.Zeros);
                     CRC = crc.ComputeChecksumBytes(data1);
                     receiveYmodemPacket_I2C(out receiveCRC, 2);
-                    if (receiveCRC[0] != CRC[1] || receiveCRC[0] != CRC[1])
+                    if (receiveCRC[0] != CRC[0] || receiveCRC[1] != CRC[1])
                     {
                         Console.WriteLine("CRC Error.");
                         return false;
@@ -1078,7 +1077,7 @@ namespace EtherLoRa_Updating_FW
                 crc = new Crc16Ccitt(InitialCrcValue.Zeros);
                 CRC = crc.ComputeChecksumBytes(data1);
                 receiveYmodemPacket_I2C(out receiveCRC, 2);
-                if (receiveCRC[0] != CRC[1] || receiveCRC[0] != CRC[1])
+                if (receiveCRC[0] != CRC[0] || receiveCRC[1] != CRC[1])
                 {
                     Console.WriteLine("CRC Error.");
                     return false;
@@ -1090,9 +1089,9 @@ namespace EtherLoRa_Updating_FW
                 byte[] result = Form1.StringToByteArray(hex.ToString());
 
                 // write to file
-                FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+                FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
                 BinaryWriter binaryWriter = new BinaryWriter(fileStream);
-                binaryWriter.Write(result);
+                binaryWriter.Write(result, 0, size);
 
                 binaryWriter.Close();
                 fileStream.Close();

@@ -29,6 +29,9 @@ static long expected_size;
 static unsigned char *received;
 static size_t received_len;
 
+static unsigned char *flash;
+static size_t flash_len, download_part;
+
 static const char *flash_path(void)
 {
     const char *path = getenv("MODULE_FLASH");
@@ -57,6 +60,65 @@ static void queue(const void *bytes, size_t count)
 static void queue_byte(unsigned char b)
 {
     queue(&b, 1);
+}
+
+static void queue_frame(unsigned char header, unsigned char n, const unsigned char *data, size_t size)
+{
+    unsigned crc = crc16(data, size);
+    unsigned char start[3] = { header, n, (unsigned char)(255 - n) }, end[2] = { crc >> 8, crc & 0xFF };
+    queue(start, 3);
+    queue(data, size);
+    queue(end, 2);
+}
+
+/* The I2C read-flash request: the request echoed and ACK, then the header frame with the
+   flash's name and size. */
+static void start_download(const unsigned char *request)
+{
+    const char *path = flash_path(), *name = strrchr(path, '/');
+    name = name ? name + 1 : path;
+    FILE *f = fopen(path, "rb");
+    free(flash);
+    flash = NULL;
+    flash_len = 0;
+    if (f) {
+        unsigned char chunk[4096];
+        size_t n;
+        while ((n = fread(chunk, 1, sizeof chunk, f)) > 0) {
+            flash = realloc(flash, flash_len + n);
+            memcpy(flash + flash_len, chunk, n);
+            flash_len += n;
+        }
+        fclose(f);
+    }
+    queue(request, 3);
+    queue_byte(ACK);
+    unsigned char header[128] = { 0 };
+    snprintf((char *)header, sizeof header - 21, "%s", name);
+    snprintf((char *)header + strlen((char *)header) + 1, 21, "%zu", flash_len);
+    queue_frame(SOH, 0, header, sizeof header);
+    download_part = 1;
+}
+
+/* Each ACK from the host during a read queues the next part: the data blocks, EOT, and the
+   empty block 0. */
+static void download_next(void)
+{
+    size_t blocks = (flash_len + 1023) / 1024;
+    unsigned char data[1024] = { 0 };
+    if (download_part <= blocks) {
+        size_t offset = (download_part - 1) * 1024, count = flash_len - offset < 1024 ? flash_len - offset : 1024;
+        memcpy(data, flash + offset, count);
+        queue_frame(STX, (unsigned char)download_part, data, 1024);
+    } else if (download_part == blocks + 1) {
+        queue_byte(EOT);
+    } else if (download_part == blocks + 2) {
+        queue_frame(SOH, 0, data, 128);
+    } else {
+        download_part = 0;
+        return;
+    }
+    download_part++;
 }
 
 static void write_flash(void)
@@ -146,6 +208,10 @@ static void feed_byte(unsigned char b)
         queue_byte(ACK);
         queue_byte(C);
         break;
+    case ACK:
+        if (download_part)
+            download_next();
+        break;
     case '\n':
         break;
     case '\r':
@@ -154,6 +220,10 @@ static void feed_byte(unsigned char b)
     default:
         if (line_len < sizeof line)
             line[line_len++] = b;
+        if (line_len == 3 && memcmp(line, "\x55\x11\x7E", 3) == 0) {
+            start_download(line);
+            line_len = 0;
+        }
     }
 }
 
