@@ -35,6 +35,7 @@ namespace EtherLoRa_Updating_FW.Tests
         {
             module.Kill();
             module.WaitForExit();
+            File.Delete(Port);
             File.Delete(FlashPath);
         }
     }
