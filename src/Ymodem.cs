@@ -22,6 +22,7 @@ namespace EtherLoRa_Updating_FW
         public const int RETRY_NO = 5;
         public const int uartCharacterDelay = 2;
         public const int wakeUpDelay = 200;
+        public const int i2cReadTimeout = 10000;
 
         //Code for File download
         public const byte ET_SIGN_0 = 0x55;
@@ -172,13 +173,12 @@ namespace EtherLoRa_Updating_FW
             int timeoutRetry;
             int bytesRead;
             int percent = 0;
-            // The stream is opened before the try block, so it is closed only if the try block is
-            // reached; the finally block does that.
+            // The stream is opened just before the try block, whose finally block closes it.
             FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
-            _serialPort.DiscardInBuffer();
-            _serialPort.DiscardOutBuffer();
             try
             {
+                _serialPort.DiscardInBuffer();
+                _serialPort.DiscardOutBuffer();
                 // Progress goes up by 1 per stage and per data block, not by a real percentage; a
                 // 10-block file reports 0, then 1 after the header, 11 after the data, and 20
                 // after the nine one-second steps.
@@ -605,17 +605,18 @@ namespace EtherLoRa_Updating_FW
         }
 
         /// <summary>
-        /// Keeps polling until the byte seen is the one expected and never gives up, so the false
-        /// branch after the loop cannot be reached and a silent device blocks the calling thread.
+        /// Keeps polling until the byte seen is the one expected, for up to i2cReadTimeout
+        /// milliseconds; a silent device or another byte then gives false.
         /// </summary>
         private bool readSpecificByte_I2C(byte specificByte)
         {
             i2cNumBytesToRx = 0;
             i2cDataRead[i2cNumBytesToRx++] = 0;
+            Stopwatch waitWatch = Stopwatch.StartNew();
             do
             {
                 i2cStatus = (int)FTDI_I2C_instance.I2Cread(slaveAddressI2C, i2cNumBytesToRx, i2cDataRead, ref i2cNumBytesRxd, readOptionI2C);
-            } while (i2cStatus != 0 || i2cDataRead[0] != specificByte);
+            } while ((i2cStatus != 0 || i2cDataRead[0] != specificByte) && waitWatch.ElapsedMilliseconds < i2cReadTimeout);
 
             if (i2cStatus != 0 || i2cDataRead[0] != specificByte)
             {
@@ -627,8 +628,8 @@ namespace EtherLoRa_Updating_FW
 
         /// <summary>
         /// The I2C version of the upload. It waits for the device's 'C', sends the header, sends it
-        /// a second time, and then sends the data blocks. There is no retry count or cancel, and
-        /// every wait blocks until the expected byte arrives.
+        /// a second time, and then sends the data blocks. The header gets up to RETRY_NO sends, each
+        /// wait lasts up to i2cReadTimeout milliseconds, and there is no cancel.
         /// </summary>
         public bool YmodemUploadFile_I2C(string path)
         {
@@ -654,9 +655,9 @@ namespace EtherLoRa_Updating_FW
                     return false;
                 }
 
-                // This loop has no exit other than success or a double CA, so a device that keeps
-                // sending other bytes keeps the header resending for ever.
-                while (transferResult != 1)
+                // The header is sent again until success, a double CA or RETRY_NO sends.
+                int timeoutRetry = 0;
+                while (transferResult != 1 && timeoutRetry++ < RETRY_NO)
                 {
                     sendYmodemInitialPacket_I2C(SOH,
                                             packetNumber,
@@ -684,6 +685,11 @@ namespace EtherLoRa_Updating_FW
                             return false;
                         }
                     }
+                }
+                if (transferResult != 1)
+                {
+                    Console.WriteLine("First packet transfer failed.");
+                    return false;
                 }
                 //send second init packet because the device doesn't accept the first packet
                 sendYmodemInitialPacket_I2C(SOH,
@@ -886,8 +892,8 @@ namespace EtherLoRa_Updating_FW
         }
 
         /// <summary>
-        /// Reads exactly dataSize bytes in one I2C read and loops without limit until the status is
-        /// 0 and the full count has arrived.
+        /// Reads exactly dataSize bytes in one I2C read and loops until the status is 0 and the full
+        /// count has arrived, for up to i2cReadTimeout milliseconds; a failed read leaves data zero.
         /// </summary>
         private void receiveYmodemPacket_I2C(out byte[] data, int dataSize)
         {
@@ -901,10 +907,11 @@ namespace EtherLoRa_Updating_FW
             for (i2cNumBytesToRx = 0; i2cNumBytesToRx < dataSize; i2cNumBytesToRx++)
                 i2cDataRead[i2cNumBytesToRx] = 0;
 
+            Stopwatch waitWatch = Stopwatch.StartNew();
             do
             {
                 i2cStatus = (int)FTDI_I2C_instance.I2Cread(slaveAddressI2C, i2cNumBytesToRx, i2cDataRead, ref i2cNumBytesRxd, 0x0B);
-            } while (i2cStatus != 0 || i2cNumBytesRxd < i2cNumBytesToRx);
+            } while ((i2cStatus != 0 || i2cNumBytesRxd < i2cNumBytesToRx) && waitWatch.ElapsedMilliseconds < i2cReadTimeout);
 
             if (i2cStatus == 0)
             {

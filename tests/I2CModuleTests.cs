@@ -28,7 +28,7 @@ namespace EtherLoRa_Updating_FW.Tests
             File.Delete(savePath);
         }
 
-        // The transfers wait for the module without a limit; a test fails instead of hanging.
+        // A transfer that hangs fails the test instead of hanging it.
         private static T Within<T>(Func<T> transfer)
         {
             Task<T> task = Task.Run(transfer);
@@ -84,13 +84,14 @@ namespace EtherLoRa_Updating_FW.Tests
         }
 
         [Fact]
-        public void ReadAtAnotherAddressFails()
+        public void UploadAndReadAtAnotherAddressFail()
         {
             File.WriteAllBytes(flashPath, Firmware(100));
             ymodem.I2COpen(100000, 0x66);
             string name;
             int size;
 
+            Assert.False(Within(() => ymodem.YmodemUploadFile_I2C(flashPath)));
             Assert.False(ymodem.YmodemDownloadFile_I2C(savePath, out name, out size));
         }
     }
