@@ -441,7 +441,7 @@ namespace EtherLoRa_Updating_FW
         /// dataSize. Each character is cut to one byte, so non-ASCII names are mangled, and a name
         /// and size longer than dataSize minus 2 would run past the block.
         /// </summary>
-        private void sendYmodemInitialPacket(byte STX,
+        private void sendYmodemInitialPacket(byte header,
                                              int packetNumber,
                                              int invertedPacketNumber,
                                             byte[] data,
@@ -472,7 +472,7 @@ namespace EtherLoRa_Updating_FW
             Crc16Ccitt serialCrc = new Crc16Ccitt(InitialCrcValue.Zeros);
             // The CRC is assigned to the parameter, so the caller's CRC array is left as it was.
             CRC = serialCrc.ComputeChecksumBytes(data, dataSize);
-            sendYmodemPacket(STX,
+            sendYmodemPacket(header,
                             packetNumber,
                             invertedPacketNumber,
                             data,
@@ -481,7 +481,7 @@ namespace EtherLoRa_Updating_FW
                             crcSize);
         }
 
-        private void sendYmodemClosingPacket(byte STX,
+        private void sendYmodemClosingPacket(byte header,
                                              int packetNumber,
                                              int invertedPacketNumber,
                                              byte[] data,
@@ -494,7 +494,7 @@ namespace EtherLoRa_Updating_FW
             // all-zero 1024-byte buffer the result equals the CRC of the 128 zeros that are sent,
             // because extra zero bytes do not change this CRC when it starts from zero.
             CRC = serialCrc.ComputeChecksumBytes(data);
-            sendYmodemPacket(STX,
+            sendYmodemPacket(header,
                             packetNumber,
                             invertedPacketNumber,
                             data,
@@ -507,7 +507,7 @@ namespace EtherLoRa_Updating_FW
         /// The frame written here is the header byte, block number, its complement, dataSize bytes
         /// of data and then crcSize CRC bytes, in that order.
         /// </summary>
-        private void sendYmodemPacket(byte STX,
+        private void sendYmodemPacket(byte header,
                                       int packetNumber,
                                       int invertedPacketNumber,
                                       byte[] data,
@@ -515,7 +515,7 @@ namespace EtherLoRa_Updating_FW
                                       byte[] CRC,
                                       int crcSize)
         {
-            _serialPort.Write(new[] { STX }, 0, 1);
+            _serialPort.Write(new[] { header }, 0, 1);
             _serialPort.Write(new[] { (byte)packetNumber }, 0, 1);
             _serialPort.Write(new[] { (byte)invertedPacketNumber }, 0, 1);
             _serialPort.Write(data, 0, dataSize);
@@ -791,7 +791,7 @@ namespace EtherLoRa_Updating_FW
             return true;
         }
 
-        private void sendYmodemInitialPacket_I2C(byte SOH,
+        private void sendYmodemInitialPacket_I2C(byte header,
                                              int packetNumber,
                                              int invertedPacketNumber,
                                             byte[] data,
@@ -821,7 +821,7 @@ namespace EtherLoRa_Updating_FW
             }
             Crc16Ccitt serialCrc = new Crc16Ccitt(InitialCrcValue.Zeros);
             CRC = serialCrc.ComputeChecksumBytes(data, dataSize);
-            sendYmodemPacket_I2C(SOH,
+            sendYmodemPacket_I2C(header,
                             packetNumber,
                             invertedPacketNumber,
                             data,
@@ -830,7 +830,7 @@ namespace EtherLoRa_Updating_FW
                             crcSize);
         }
 
-        private void sendYmodemClosingPacket_I2C(byte STX,
+        private void sendYmodemClosingPacket_I2C(byte header,
                                              int packetNumber,
                                              int invertedPacketNumber,
                                              byte[] data,
@@ -840,7 +840,7 @@ namespace EtherLoRa_Updating_FW
         {
             Crc16Ccitt serialCrc = new Crc16Ccitt(InitialCrcValue.Zeros);
             CRC = serialCrc.ComputeChecksumBytes(data);
-            sendYmodemPacket_I2C(STX,
+            sendYmodemPacket_I2C(header,
                             packetNumber,
                             invertedPacketNumber,
                             data,
@@ -849,7 +849,7 @@ namespace EtherLoRa_Updating_FW
                             crcSize);
         }
 
-        private void sendYmodemPacket_I2C(byte HEADER,
+        private void sendYmodemPacket_I2C(byte header,
                                       int packetNumber,
                                       int invertedPacketNumber,
                                       byte[] data,
@@ -861,7 +861,7 @@ namespace EtherLoRa_Updating_FW
             // CRC follow in a second write.
             uint i = 0;
 
-            sendOneByte_I2C(HEADER);
+            sendOneByte_I2C(header);
 
             i2cNumBytesToTx = 0;
             i2cData[i2cNumBytesToTx++] = (byte)packetNumber;
