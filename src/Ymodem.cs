@@ -935,10 +935,10 @@ namespace EtherLoRa_Updating_FW
             _stopWatch = Stopwatch.StartNew();
             _downloadTime = _stopWatch.ElapsedMilliseconds;
 
-            byte[] data = new byte[1124];
-            byte[] data1 = new byte[1024];
-            byte[] CRC = new byte[2];
-            byte[] receiveCRC = new byte[2];
+            byte[] data;
+            byte[] payload;
+            byte[] CRC;
+            byte[] receiveCRC;
             try
             {
                 i2cNumBytesToTx = 0;
@@ -953,7 +953,6 @@ namespace EtherLoRa_Updating_FW
                     return false;
                 }
 
-                i2cStatus = 0;
                 i2cNumBytesToRx = 0;
                 i2cDataRead[i2cNumBytesToRx++] = 0x00;
                 i2cDataRead[i2cNumBytesToRx++] = 0x00;
@@ -962,7 +961,7 @@ namespace EtherLoRa_Updating_FW
 
                 // Four bytes are read and thrown away before the header arrives; only the read
                 // status is checked.
-                i2cStatus += (int)FTDI_I2C_instance.I2Cread(slaveAddressI2C, i2cNumBytesToRx, i2cDataRead, ref i2cNumBytesRxd, 0x0B);
+                i2cStatus = (int)FTDI_I2C_instance.I2Cread(slaveAddressI2C, i2cNumBytesToRx, i2cDataRead, ref i2cNumBytesRxd, 0x0B);
                 if (i2cStatus != 0)
                 {
                     Console.WriteLine("Read ACK Error");
@@ -977,45 +976,45 @@ namespace EtherLoRa_Updating_FW
                     return false;
                 }
                 Console.WriteLine("Receive the initial packet.");
-                data1 = new byte[128];
+                payload = new byte[128];
                 for (int i = 0; i < 128; i++)
                 {
-                    data1[i] = data[i + 3];
+                    payload[i] = data[i + 3];
                 }
 
                 // GET FILE NAME AND SIZE
-                byte[] bytes = new byte[64];
-                byte[] bytes1 = new byte[64];
+                byte[] nameBytes = new byte[64];
+                byte[] sizeBytes = new byte[64];
 
                 int index = 0;
-                int index1 = 0;
+                int sizeIndex = 0;
 
                 // The name is copied from offset 3 until its NUL; the check on data[] happens
-                // before the bounds check, so a name longer than 64 bytes fails on bytes[index].
-                while (data[index + 4 - 1] != 0 && index < bytes.Length)
+                // before the bounds check, so a name longer than 64 bytes fails on nameBytes[index].
+                while (data[index + 3] != 0 && index < nameBytes.Length)
                 {
-                    bytes[index] = data[index + 4 - 1];
+                    nameBytes[index] = data[index + 3];
                     index++;
                 }
-                bytes[index++] = 0;
+                nameBytes[index++] = 0;
                 // After the name's NUL, index + 3 is the offset of the size field inside the
                 // received packet; for a 5-byte name that is offset 9.
-                index = index + 4 - 1;
-                while (data[index + index1] != 0 && index1 < bytes1.Length)
+                index = index + 3;
+                while (data[index + sizeIndex] != 0 && sizeIndex < sizeBytes.Length)
                 {
-                    bytes1[index1] = data[index + index1];
-                    index1++;
+                    sizeBytes[sizeIndex] = data[index + sizeIndex];
+                    sizeIndex++;
                 }
-                bytes1[index1++] = 0;
+                sizeBytes[sizeIndex++] = 0;
 
                 // The 64-byte arrays are decoded whole; the name's trailing NULs are trimmed, and
                 // the size text's are passed over by the number parser.
-                fileName = System.Text.Encoding.UTF8.GetString(bytes).TrimEnd('\0');
-                size = Convert.ToInt32(System.Text.Encoding.UTF8.GetString(bytes1));
+                fileName = Encoding.UTF8.GetString(nameBytes).TrimEnd('\0');
+                size = Convert.ToInt32(Encoding.UTF8.GetString(sizeBytes));
 
                 //CHECK CRC
                 Crc16Ccitt crc = new Crc16Ccitt(InitialCrcValue.Zeros);
-                CRC = crc.ComputeChecksumBytes(data1);
+                CRC = crc.ComputeChecksumBytes(payload);
                 receiveYmodemPacket_I2C(out receiveCRC, 2);
                 if (receiveCRC[0] != CRC[0] || receiveCRC[1] != CRC[1])
                 {
@@ -1028,8 +1027,7 @@ namespace EtherLoRa_Updating_FW
                 //------------------------READ DATA PACKET-----------------------
                 Console.WriteLine("Transfer is commencing");
                 StringBuilder hex = new StringBuilder();
-                String tempS = "";
-                int ii = 1;
+                int packetCount = 1;
                 // Whole 1024-byte blocks are received until the size is covered; the file gets only
                 // the first size bytes of them.
                 int remaining = size;
@@ -1039,20 +1037,19 @@ namespace EtherLoRa_Updating_FW
 
                     Console.WriteLine("Receive the data packet");
 
-                    data1 = new byte[1024];
+                    payload = new byte[1024];
                     for (int i = 0; i < 1024; i++)
                     {
-                        data1[i] = data[i + 4 - 1];
+                        payload[i] = data[i + 3];
                     }
                     // The blocks are collected as a hex string and turned back into bytes once at
                     // the end, which takes twice the file size in characters.
-                    tempS = ByteArrayToString(data1);
-                    hex.Append(tempS);
+                    hex.Append(ByteArrayToString(payload));
                     remaining = remaining - 1024;
 
                     //check Crc
                     crc = new Crc16Ccitt(InitialCrcValue.Zeros);
-                    CRC = crc.ComputeChecksumBytes(data1);
+                    CRC = crc.ComputeChecksumBytes(payload);
                     receiveYmodemPacket_I2C(out receiveCRC, 2);
                     if (receiveCRC[0] != CRC[0] || receiveCRC[1] != CRC[1])
                     {
@@ -1060,7 +1057,7 @@ namespace EtherLoRa_Updating_FW
                         return false;
                     }
                     sendOneByte_I2C(ACK);
-                    Console.WriteLine("Receive the packet no: " + ii++);
+                    Console.WriteLine("Receive the packet no: " + packetCount++);
                 }
                 //---------------------------------------------------------------
 
@@ -1078,11 +1075,11 @@ namespace EtherLoRa_Updating_FW
                 receiveYmodemPacket_I2C(out data, 128 + 3);
                 // The closing block's CRC is checked against 128 zero bytes, not against the data
                 // received, so only an empty block passes.
-                data1 = new byte[128];
+                payload = new byte[128];
 
                 //check CRC
                 crc = new Crc16Ccitt(InitialCrcValue.Zeros);
-                CRC = crc.ComputeChecksumBytes(data1);
+                CRC = crc.ComputeChecksumBytes(payload);
                 receiveYmodemPacket_I2C(out receiveCRC, 2);
                 if (receiveCRC[0] != CRC[0] || receiveCRC[1] != CRC[1])
                 {
@@ -1111,8 +1108,6 @@ namespace EtherLoRa_Updating_FW
             _downloadTime = _stopWatch.ElapsedMilliseconds - _downloadTime;
             _stopWatch.Stop();
             Console.WriteLine("File transfer is succesful : " + _downloadTime + "ms");
-
-            byte[] result1 = File.ReadAllBytes(path);
 
             return true;
         }
