@@ -454,15 +454,15 @@ namespace EtherLoRa_Updating_FW
             string fileName = Path.GetFileName(path);
             string size = fileStream.Length.ToString();
             int i = 0;
-            for (; i < fileName.Length && fileName.ToCharArray()[i] != 0; ++i)
+            for (; i < fileName.Length && fileName[i] != 0; ++i)
             {
-                data[i] = (byte)fileName.ToCharArray()[i];
+                data[i] = (byte)fileName[i];
             }
             data[i] = 0;
             int j = 0;
-            for (; j < size.Length && size.ToCharArray()[j] != 0; ++j)
+            for (; j < size.Length && size[j] != 0; ++j)
             {
-                data[i + 1 + j] = (byte)size.ToCharArray()[j];
+                data[i + 1 + j] = (byte)size[j];
             }
             data[i + 1 + j] = 0;
             for (int k = i + 1 + j + 1; k < dataSize; k++)
@@ -804,15 +804,15 @@ namespace EtherLoRa_Updating_FW
             string fileName = Path.GetFileName(path);
             string size = fileStream.Length.ToString();
             int i = 0;
-            for (; i < fileName.Length && fileName.ToCharArray()[i] != 0; ++i)
+            for (; i < fileName.Length && fileName[i] != 0; ++i)
             {
-                data[i] = (byte)fileName.ToCharArray()[i];
+                data[i] = (byte)fileName[i];
             }
             data[i] = 0;
             int j = 0;
-            for (; j < size.Length && size.ToCharArray()[j] != 0; ++j)
+            for (; j < size.Length && size[j] != 0; ++j)
             {
-                data[i + 1 + j] = (byte)size.ToCharArray()[j];
+                data[i + 1 + j] = (byte)size[j];
             }
             data[i + 1 + j] = 0;
             for (int k = i + 1 + j + 1; k < dataSize; k++)
@@ -1212,10 +1212,9 @@ namespace EtherLoRa_Updating_FW
         private static string RemoveSpecialCharacter(string str, char chr)
         {
             StringBuilder output = new StringBuilder();
-            string charsList = str;
-            for (int i = 0; i < charsList.Length; i++)
+            for (int i = 0; i < str.Length; i++)
             {
-                char c = charsList[i];
+                char c = str[i];
                 if (c != chr)
                 {
                     output.Append(c);
